@@ -54,10 +54,15 @@ static class Play
 		return game.Run(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", x0 + column + 0.5f, -row - 0.5f));
 	}
 
-	/// <summary>What the screen shows at a cell of the named board.</summary>
+	/// <summary>The named board's ten rows as the screen shows them, one character a cell.</summary>
+	public static string[] Rows(this Game game, string board)
+	{
+		return game.Screen().Where(l => l.StartsWith(board + " ")).Select(l => l.Substring(board.Length + 4).Replace(" ", "")).ToArray();
+	}
+
 	public static char At(this Game game, string board, int row, int column)
 	{
-		return game.Screen().Find(l => l.StartsWith(board + " " + row + ":"))[board.Length + 4 + 2 * column];
+		return game.Rows(board)[row][column];
 	}
 
 	public static bool Shows(this Game game, string line)
@@ -65,13 +70,15 @@ static class Play
 		return game.Screen().Contains(line);
 	}
 
-	/// <summary>Clicks every ship cell of the map, taking each turn as it comes back.</summary>
-	public static void SinkAll(this Game game, int[,] map, float x0)
+	/// <summary>Clicks every ship cell of the map while the battle lasts, then lets the result load;
+	/// what that printed.</summary>
+	public static string SinkAll(this Game game, int[,] map, float x0)
 	{
+		string said = "";
 		for (int r = 0; r < 10; r++)
 			for (int c = 0; c < 10; c++)
 				if (map[r, c] > 0 && Application.loadedLevel == 4)
-					game.Shoot(r, c, x0);
-		game.Run("wait 1");
+					said += game.Shoot(r, c, x0);
+		return said + game.Run("wait 1");
 	}
 }
