@@ -321,8 +321,12 @@ public class GameController: MonoBehaviour{
 		timeCount = 10.5f;
 	}
 
+	/// <summary>
+	/// The rival's time ran out, so the turn passes here with a fresh countdown.
+	/// </summary>
 	public void ForceTurn() {
 		Turn();
+		timeCount = 10.5f;
 	}
 
 	private bool OnBoard(int v) {
