@@ -30,6 +30,7 @@ public partial class Game
 	GameObject[] guides = new GameObject[0];
 	GameObject turnSign;
 	Image black;
+	int loads = 0;
 
 	public Game()
 	{
@@ -52,7 +53,7 @@ public partial class Game
 		if (words.Length == 0)
 			return "";
 		List<string> before = Screen();
-		int level = Application.loadedLevel;
+		int loaded = loads;
 		string said = "";
 		switch (words[0])
 		{
@@ -91,7 +92,7 @@ public partial class Game
 				return "unknown command " + words[0] + "\n";
 		}
 		Frames(Settle);
-		return said + Actions() + Changes(before, level);
+		return said + Actions() + Changes(before, loaded);
 	}
 
 	/// <summary>The OnClick of a visible button of the scene.</summary>
@@ -152,12 +153,12 @@ public partial class Game
 		return lines;
 	}
 
-	/// <summary>After a scene change the whole screen, else the lines that changed; a line whose
+	/// <summary>After a scene load the whole screen, else the lines that changed; a line whose
 	/// part before ':' has no new line is told as gone.</summary>
-	string Changes(List<string> before, int level)
+	string Changes(List<string> before, int loaded)
 	{
 		List<string> after = Screen();
-		if (level != Application.loadedLevel)
+		if (loaded != loads)
 			return string.Join("", after.Select(l => l + "\n"));
 		List<string> added = after.Where(l => !before.Contains(l)).ToList();
 		IEnumerable<string> gone = before.Where(l => !after.Contains(l) && !added.Any(a => Key(a) == Key(l)));

@@ -15,6 +15,7 @@ public partial class Game
 
 	void Build(string scene)
 	{
+		loads++;
 		buttons.Clear();
 		panels.Clear();
 		boards.Clear();
