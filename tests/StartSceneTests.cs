@@ -82,18 +82,15 @@ public class StartSceneTests
 	public void PlayButtonsGrowForAMomentStoreNetworkAndLoadTheirScene()
 	{
 		Game game = Play.Launch();
-		GameObject offline = Engine.objects.Find(o => o.name == "PlayOffline");
-		game.Press("PlayOffline");
-		Assert.Equal(1.05f, offline.transform.localScale.x, 4);
-		Assert.Contains("scene: NumberOfPlayers (1)", game.Run("wait 0.1"));
-		Assert.Equal(1f, offline.transform.localScale.x, 4);
-		Assert.Equal(0, PlayerPrefs.GetInt("Network"));
-		game.Run("press Back");
-		GameObject online = Engine.objects.Find(o => o.name == "PlayOnline");
-		game.Press("PlayOnline");
-		Assert.Equal(1.05f, online.transform.localScale.x, 4);
-		Assert.Contains("scene: Online (2)", game.Run("wait 0.1"));
-		Assert.Equal(1f, online.transform.localScale.x, 4);
-		Assert.Equal(1, PlayerPrefs.GetInt("Network"));
+		foreach (string[] play in new[] { new[] { "PlayOffline", "scene: NumberOfPlayers (1)", "0" }, new[] { "PlayOnline", "scene: Online (2)", "1" } })
+		{
+			GameObject button = Engine.objects.Find(o => o.name == play[0]);
+			game.Press(play[0]);
+			Assert.Equal(1.05f, button.transform.localScale.x, 4);
+			Assert.Contains(play[1], game.Run("wait 0.1"));
+			Assert.Equal(1f, button.transform.localScale.x, 4);
+			Assert.Equal(int.Parse(play[2]), PlayerPrefs.GetInt("Network"));
+			game.Run("press Back");
+		}
 	}
 }

@@ -66,11 +66,6 @@ namespace UnityEngine
 			Engine.objects.Add(this);
 		}
 
-		public bool activeSelf
-		{
-			get { return active; }
-		}
-
 		public bool activeInHierarchy
 		{
 			get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -157,12 +152,9 @@ namespace UnityEngine
 		public bool enabled = true;
 	}
 
-	public class Collider2D : Component
+	public abstract class Collider2D : Component
 	{
-		public virtual bool OverlapPoint(Vector2 point)
-		{
-			return false;
-		}
+		public abstract bool OverlapPoint(Vector2 point);
 	}
 
 	/// <summary>A box of size centred on the object, turned with it.</summary>
