@@ -43,7 +43,7 @@ public partial class Game
 	{
 		Engine.Load("StartScene");
 		Frames(Settle);
-		return Actions() + string.Join("", Screen().Select(l => l + "\n"));
+		return Actions() + Text(Screen());
 	}
 
 	/// <summary>Carries out one command line and tells what changed.</summary>
@@ -58,9 +58,9 @@ public partial class Game
 		switch (words[0])
 		{
 			case "show":
-				return string.Join("", Screen().Select(l => l + "\n"));
+				return Text(Screen());
 			case "prefs":
-				return string.Join("", PlayerPrefs.stored.Select(p => p.Key + " = " + p.Value + "\n"));
+				return Text(PlayerPrefs.stored.Select(p => p.Key + " = " + p.Value));
 			case "press":
 				if (!Press(words[1]))
 					return "no visible button " + words[1] + "\n";
@@ -148,7 +148,7 @@ public partial class Game
 
 	string Actions()
 	{
-		string lines = string.Join("", Engine.actions.Select(a => a + "\n"));
+		string lines = Text(Engine.actions);
 		Engine.actions.Clear();
 		return lines;
 	}
@@ -159,10 +159,15 @@ public partial class Game
 	{
 		List<string> after = Screen();
 		if (loaded != loads)
-			return string.Join("", after.Select(l => l + "\n"));
+			return Text(after);
 		List<string> added = after.Where(l => !before.Contains(l)).ToList();
 		IEnumerable<string> gone = before.Where(l => !after.Contains(l) && !added.Any(a => Key(a) == Key(l)));
-		return string.Join("", added.Select(l => l + "\n").Concat(gone.Select(l => "gone: " + l + "\n")));
+		return Text(added.Concat(gone.Select(l => "gone: " + l)));
+	}
+
+	static string Text(IEnumerable<string> lines)
+	{
+		return string.Join("", lines.Select(l => l + "\n"));
 	}
 
 	static string Key(string line)

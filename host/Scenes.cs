@@ -194,8 +194,9 @@ public partial class Game
 		for (int k = 0; k < waiting.Length; k++)
 			if (!SetFormation.inMap[k])
 				lines.Add("waiting ship " + k + ": at (" + Number(waiting[k].transform.position.x) + ", " + Number(waiting[k].transform.position.y) + ")");
-		if (Guides() != null)
-			lines.Add(Guides());
+		string guide = Guides();
+		if (guide != null)
+			lines.Add(guide);
 		if (turnSign != null)
 			lines.Add("turn sign: turned " + turnSign.transform.rotation.eulerAngles.z);
 		if (black != null && black.gameObject.activeInHierarchy)
