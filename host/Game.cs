@@ -75,6 +75,8 @@ public partial class Game
 			case "key":
 				if (words[1] != "escape")
 					return "only escape is a key here\n";
+				if (PlayGamesPlatform.Instance.RealTime.BackKey())
+					break;
 				Input.held.Add(KeyCode.Escape);
 				Engine.Frame();
 				Input.held.Remove(KeyCode.Escape);

@@ -38,8 +38,9 @@ public class OnlineTests
 		Assert.Contains("[games] left the room", said);
 		Assert.Contains("scene: StartScene (0)", said);
 		game.Run("press PlayOnline");
-		MultiplayerManager.Instance.OnRoomConnected(false);
-		Assert.Contains("scene: StartScene (0)", game.Run("wait 0.1"));
+		said = game.Run("key escape");
+		Assert.Contains("[games] quick game cancelled", said);
+		Assert.Contains("scene: StartScene (0)", said);
 	}
 
 	[Fact]

@@ -80,6 +80,19 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 			return true;
 		}
 
+		/// <summary>Stand-in only: the back key on the waiting-room screen. While nobody has joined, the
+		/// quick game is cancelled and the room does not connect; otherwise the screen is not there.</summary>
+		public bool BackKey()
+		{
+			if (listener == null || connected.Count > 0)
+				return false;
+			RealTimeMultiplayerListener cancelled = listener;
+			listener = null;
+			Logger.d("quick game cancelled in the waiting room");
+			cancelled.OnRoomConnected(false);
+			return true;
+		}
+
 		/// <summary>Stand-in only: the rival sends text to this side.</summary>
 		public bool RivalSay(string text)
 		{
