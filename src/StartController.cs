@@ -30,7 +30,7 @@ public class StartController : MonoBehaviour {
 			1, LeaderboardCollection.Social,
 			LeaderboardTimeSpan.AllTime, (data) => {
 			if (data.PlayerScore != null) {
-				st = data.PlayerScore.formattedValue;
+				st = data.PlayerScore.value.ToString();
 			}
 			int score = int.Parse(st);
 			if (!PlayerPrefs.HasKey("Score") || score > PlayerPrefs.GetInt("Score")) {

@@ -14,11 +14,11 @@ public class StartSceneTests
 		Assert.Contains("[games] signed in", said);
 		Assert.Contains("[ads] banner shown", said);
 		Assert.Equal(0, PlayerPrefs.GetInt("Score"));
-		// Placement hides the banner; StartScene shows it again.
-		said += game.Go("leaderboard 50", "press PlayOffline", "press OnePlayer", "press Back", "press Back");
-		Assert.Equal(50, PlayerPrefs.GetInt("Score"));
+		// Placement hides the banner; StartScene shows it again. The service shows 1500 as "1,500".
+		said += game.Go("leaderboard 1500", "press PlayOffline", "press OnePlayer", "press Back", "press Back");
+		Assert.Equal(1500, PlayerPrefs.GetInt("Score"));
 		said += game.Go("leaderboard 20", "press PlayOffline", "press OnePlayer", "press Back", "press Back");
-		Assert.Equal(50, PlayerPrefs.GetInt("Score"));
+		Assert.Equal(1500, PlayerPrefs.GetInt("Score"));
 		Assert.Single(Regex.Matches(said, "signed in"));
 		Assert.Single(Regex.Matches(said, "banner made"));
 		Assert.Equal(2, Regex.Matches(said, "\\[ads\\] banner hidden").Count);

@@ -2,6 +2,7 @@
 // No Google service is reached; what the game asks for is recorded as [games] lines. Members marked
 // stand-in only are the host's and the tests' way in.
 using System;
+using System.Globalization;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Multiplayer;
 using GooglePlayGames.OurUtils;
@@ -29,13 +30,14 @@ namespace GooglePlayGames
 			Social.Active = instance;
 		}
 
-		/// <summary>Answers at once from the store; there is one leaderboard.</summary>
+		/// <summary>Answers at once from the store; there is one leaderboard. The display text groups
+		/// the digits, as the service's does.</summary>
 		public void LoadScores(string leaderboardId, LeaderboardStart start, int rowCount, LeaderboardCollection collection,
 			LeaderboardTimeSpan timeSpan, Action<LeaderboardScoreData> callback)
 		{
 			LeaderboardScoreData data = new LeaderboardScoreData();
 			if (playerScore != null)
-				data.PlayerScore = new PlayGamesScore { formattedValue = playerScore.ToString() };
+				data.PlayerScore = new PlayGamesScore { value = playerScore.Value, formattedValue = playerScore.Value.ToString("N0", CultureInfo.InvariantCulture) };
 			callback(data);
 		}
 
@@ -60,6 +62,7 @@ namespace GooglePlayGames
 
 	public class PlayGamesScore
 	{
+		public long value;
 		public string formattedValue;
 	}
 }
