@@ -36,10 +36,10 @@ public class DragAndDrop : MonoBehaviour {
 			// Every ship runs this on a click. Only the one whose tag matches the hit collider
 			// picks itself up.
 			if (hit.collider != null && hit.collider.tag.Equals (gameObject.tag)) {
-				// r is 0 for an unturned (horizontal) ship; any angle of 1 degree or more counts
-				// as turned.
+				// r is 0 for an unturned (horizontal) ship, within 1 degree of 0 either way, since
+				// turning back can leave the angle just under 360; any other angle counts as turned.
 				int r=0;
-				if (transform.rotation.eulerAngles.z < 1)
+				if (transform.rotation.eulerAngles.z < 1 || transform.rotation.eulerAngles.z > 359)
 					r = 0;
 				else
 					r = 1;
@@ -530,7 +530,7 @@ public class DragAndDrop : MonoBehaviour {
 	void Rotate()
 	{
 		int r=0;
-		if (transform.rotation.eulerAngles.z < 1)
+		if (transform.rotation.eulerAngles.z < 1 || transform.rotation.eulerAngles.z > 359)
 			r = 0;
 		else
 			r = 1;
@@ -633,7 +633,7 @@ public class DragAndDrop : MonoBehaviour {
 	void setRightPosition()
 	{
 		int r=0;
-		if (transform.rotation.eulerAngles.z < 1)
+		if (transform.rotation.eulerAngles.z < 1 || transform.rotation.eulerAngles.z > 359)
 			r = 0;
 		else
 			r = 1;
@@ -820,7 +820,7 @@ public class DragAndDrop : MonoBehaviour {
 	void AttemptRightPosition()
 	{
 		int r;
-		if (transform.rotation.eulerAngles.z < 1)
+		if (transform.rotation.eulerAngles.z < 1 || transform.rotation.eulerAngles.z > 359)
 			r = 0;
 		else
 			r = 1;

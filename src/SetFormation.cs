@@ -90,8 +90,8 @@ public void DoNext(){
 	}
 	if (!Formation.player2turn){ 
 		for (int k=0; k<10; k++){
-			// A z angle near 0 is stored as horizontal (0); any other angle as vertical (1).
-			if (boat[k].transform.rotation.eulerAngles.z < 1) 
+			// A z angle within 1 degree of 0 (or 360) is stored as horizontal (0); any other as vertical (1).
+			if (boat[k].transform.rotation.eulerAngles.z < 1 || boat[k].transform.rotation.eulerAngles.z > 359) 
 				Formation.rotation[k] = 0;
 			else
 				Formation.rotation[k] = 1;
@@ -106,7 +106,7 @@ public void DoNext(){
 		}
 	} else { 
 		for (int k=0; k<10; k++){
-			if (boat[k].transform.rotation.eulerAngles.z < 1) 
+			if (boat[k].transform.rotation.eulerAngles.z < 1 || boat[k].transform.rotation.eulerAngles.z > 359) 
 				Formation.rotation2[k] = 0;
 			else
 				Formation.rotation2[k] = 1;

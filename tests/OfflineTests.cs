@@ -110,6 +110,13 @@ public class OfflineTests
 		game.Go("drag 13 -4.5 1 -8.5", "press Rotate");
 		Assert.Equal("44", string.Concat(game.Rows("fleet").Skip(8).Select(row => row[1])));
 		Assert.Equal('9', game.At("fleet", 3, 4));
+		// Turned back flat, the engine can report an angle a hair under 360: still flat when moved.
+		game.Go("drag 4.5 -5 4.5 -5", "press Rotate");
+		SetFormation placing = (SetFormation)UnityEngine.Object.FindObjectOfType(typeof(SetFormation));
+		placing.boat[9].transform.rotation = new Quaternion { eulerAngles = new Vector3(0, 0, 359.999f) };
+		game.Run("drag 5 -5.5 4 -1.5");
+		Assert.Equal("..-9999-..", game.Rows("fleet")[1]);
+		Assert.Equal("..........", game.Rows("fleet")[5]);
 	}
 
 	[Fact]
@@ -131,7 +138,13 @@ public class OfflineTests
 							if (char.IsDigit(rows[r][c]) && r + dr >= 0 && r + dr < 10 && c + dc >= 0 && c + dc < 10)
 								Assert.Contains(rows[r + dr][c + dc], new[] { '-', rows[r][c] });
 		}
+		// A flat ship whose angle the engine reports a hair under 360 goes to battle flat.
+		SetFormation placing = (SetFormation)UnityEngine.Object.FindObjectOfType(typeof(SetFormation));
+		while (placing.boat[9].transform.rotation.eulerAngles.z > 1)
+			game.Run("press Random");
+		placing.boat[9].transform.rotation = new Quaternion { eulerAngles = new Vector3(0, 0, 359.999f) };
 		Assert.Contains("scene: InGame (4)", game.Run("press Next"));
+		Assert.Equal(0, Formation.rotation[9]);
 	}
 
 	[Fact]
