@@ -55,18 +55,18 @@ public class DragAndDrop : MonoBehaviour {
 				else
 					type = 4;
 				
-				int pivotR=0, pivotC=0;
+				int pivotColumn=0, pivotRow=0;
 				if (Formation.player2turn == false) {
-					pivotC = (int)Formation.pivot [int.Parse (tag)].x;
-					pivotR = (int)Formation.pivot [int.Parse (tag)].y;
+					pivotRow = (int)Formation.pivot [int.Parse (tag)].x;
+					pivotColumn = (int)Formation.pivot [int.Parse (tag)].y;
 				} else {
-					pivotC = (int)Formation.pivot2 [int.Parse (tag)].x;
-					pivotR = (int)Formation.pivot2 [int.Parse (tag)].y;
+					pivotRow = (int)Formation.pivot2 [int.Parse (tag)].x;
+					pivotColumn = (int)Formation.pivot2 [int.Parse (tag)].y;
 				}
 				// Lift the ship off the map before dragging, so its own cells and border don't
 				// make its current or nearby spots read as blocked. Pivot x holds the row FillMap
-				// got as i, so pivotC goes in as the row.
-				EraseTrace (pivotC, pivotR, r, type);
+				// got as i.
+				EraseTrace (pivotRow, pivotColumn, r, type);
 				isDragging = true;
 			}
 		}
@@ -544,76 +544,76 @@ public class DragAndDrop : MonoBehaviour {
 		else
 			type = 4;
 
-		int pivotR=0, pivotC=0;
+		int pivotColumn=0, pivotRow=0;
 		if (Formation.player2turn == false) {
-			pivotC = (int)Formation.pivot [int.Parse (tag)].x;
-			pivotR = (int)Formation.pivot [int.Parse (tag)].y;
+			pivotRow = (int)Formation.pivot [int.Parse (tag)].x;
+			pivotColumn = (int)Formation.pivot [int.Parse (tag)].y;
 		} else {
-			pivotC = (int)Formation.pivot2 [int.Parse (tag)].x;
-			pivotR = (int)Formation.pivot2 [int.Parse (tag)].y;
+			pivotRow = (int)Formation.pivot2 [int.Parse (tag)].x;
+			pivotColumn = (int)Formation.pivot2 [int.Parse (tag)].y;
 		}
 
 		// Clear the request first so it is handled once, including for length-1 ships.
 		SetFormation.isRotating = false;
 		if (type == 1)
 			return;
-		EraseTrace (pivotC, pivotR, r, type);
+		EraseTrace (pivotRow, pivotColumn, r, type);
 		if (type == 2) {
 			if (r == 1) {
-				// Going from vertical to horizontal, pivotR is the column. A length-2 ship needs
-				// it to be at most 8 so that j+1 stays on the board.
-				if (pivotR > 8 || pivotC > 9 || pivotR < 0 || pivotC < 0 || !OkPos(pivotC, pivotR, 1-r, 2))
+				// Going from vertical to horizontal, a length-2 ship needs pivotColumn to be at most
+				// 8 so that j+1 stays on the board.
+				if (pivotColumn > 8 || pivotRow > 9 || pivotColumn < 0 || pivotRow < 0 || !OkPos(pivotRow, pivotColumn, 1-r, 2))
 				{
-					FillMap (pivotC, pivotR, r, type);
+					FillMap (pivotRow, pivotColumn, r, type);
 					return;
 				}
 				transform.Rotate (0, 0, 90);
 			} else {
-				if (pivotR > 9 || pivotC > 8 || pivotR < 0 || pivotC < 0 || !OkPos(pivotC, pivotR, 1-r, 2))
+				if (pivotColumn > 9 || pivotRow > 8 || pivotColumn < 0 || pivotRow < 0 || !OkPos(pivotRow, pivotColumn, 1-r, 2))
 				{
-					FillMap (pivotC, pivotR, r, type);
+					FillMap (pivotRow, pivotColumn, r, type);
 					return;
 				}
 				transform.Rotate (0, 0, -90);
 			}
-			FillMap (pivotC, pivotR, 1-r, type);
+			FillMap (pivotRow, pivotColumn, 1-r, type);
 		} else if (type == 3) {
 			if (r == 1) {
 				// A length-3 horizontal ship spans columns j-1..j+1, so the column must be 1..8.
-				if (pivotR > 8 || pivotC > 9 || pivotR < 1 || pivotC < 0 || !OkPos(pivotC, pivotR, 1-r, 3))
+				if (pivotColumn > 8 || pivotRow > 9 || pivotColumn < 1 || pivotRow < 0 || !OkPos(pivotRow, pivotColumn, 1-r, 3))
 				{
-					FillMap (pivotC, pivotR, r, type);
+					FillMap (pivotRow, pivotColumn, r, type);
 					return;
 				}
 				transform.Rotate (0, 0, 90);
 			} else {
-				if (pivotR > 9 || pivotC > 8 || pivotR < 0 || pivotC < 1 || !OkPos(pivotC, pivotR, 1-r, 3))
+				if (pivotColumn > 9 || pivotRow > 8 || pivotColumn < 0 || pivotRow < 1 || !OkPos(pivotRow, pivotColumn, 1-r, 3))
 				{
-					FillMap (pivotC, pivotR, r, type);
+					FillMap (pivotRow, pivotColumn, r, type);
 					return;
 				}
 				transform.Rotate (0, 0, -90);
 			}
-			FillMap (pivotC, pivotR, 1-r, type);
+			FillMap (pivotRow, pivotColumn, 1-r, type);
 		} else if (type == 4) {
 			if (r == 1) {
 				// A length-4 horizontal ship spans columns j-1..j+2, so the column must be 1..7.
-				if (pivotR > 7 || pivotC > 9 || pivotR < 1 || pivotC < 0 || !OkPos(pivotC, pivotR, 1-r, 4))
+				if (pivotColumn > 7 || pivotRow > 9 || pivotColumn < 1 || pivotRow < 0 || !OkPos(pivotRow, pivotColumn, 1-r, 4))
 				{
-					FillMap (pivotC, pivotR, r, type);
+					FillMap (pivotRow, pivotColumn, r, type);
 					return;
 				}
 				transform.Rotate (0, 0, 90);
 			} else {
 				// A length-4 vertical ship spans rows i-1..i+2, so the row must be 1..7.
-				if (pivotR > 9 || pivotC > 7 || pivotR < 0 || pivotC < 1 || !OkPos(pivotC, pivotR, 1-r, 4))
+				if (pivotColumn > 9 || pivotRow > 7 || pivotColumn < 0 || pivotRow < 1 || !OkPos(pivotRow, pivotColumn, 1-r, 4))
 				{
-					FillMap (pivotC, pivotR, r, type);
+					FillMap (pivotRow, pivotColumn, r, type);
 					return;
 				}
 				transform.Rotate (0, 0, -90);
 			}
-			FillMap (pivotC, pivotR, 1-r, type);
+			FillMap (pivotRow, pivotColumn, 1-r, type);
 		}
 	}
 
@@ -637,13 +637,13 @@ public class DragAndDrop : MonoBehaviour {
 			r = 0;
 		else
 			r = 1;
-		int pivotR=0, pivotC=0;
+		int pivotColumn=0, pivotRow=0;
 		if (Formation.player2turn == false) {
-			pivotC = (int)Formation.pivot [int.Parse (tag)].x;
-			pivotR = (int)Formation.pivot [int.Parse (tag)].y;
+			pivotRow = (int)Formation.pivot [int.Parse (tag)].x;
+			pivotColumn = (int)Formation.pivot [int.Parse (tag)].y;
 		} else {
-			pivotC = (int)Formation.pivot2 [int.Parse (tag)].x;
-			pivotR = (int)Formation.pivot2 [int.Parse (tag)].y;
+			pivotRow = (int)Formation.pivot2 [int.Parse (tag)].x;
+			pivotColumn = (int)Formation.pivot2 [int.Parse (tag)].y;
 		}
 
 		if (int.Parse (tag) < 4) {
@@ -658,10 +658,10 @@ public class DragAndDrop : MonoBehaviour {
 			// OkPos and FillMap take the row first, hence (j, i).
 			if (i > 9 || j > 9 || i < 0 || j < 0 || OkPos(j, i, 0, 1)==false)
 			{
-				if(pivotR<0)
+				if(pivotColumn<0)
 					transform.position = posBegin;
 				else
-					FillMap (pivotC, pivotR, r, 1);
+					FillMap (pivotRow, pivotColumn, r, 1);
 				return;
 			}
 			FillMap (j, i, r, 1);
@@ -679,10 +679,10 @@ public class DragAndDrop : MonoBehaviour {
 						break;
 				if (i > 8 || j > 9 || i < 0 || j < 0 || OkPos(j, i, r, 2)==false)
 				{
-					if(pivotR<0)
+					if(pivotColumn<0)
 						transform.position = posBegin;
 					else
-						FillMap (pivotC, pivotR, r, 2);
+						FillMap (pivotRow, pivotColumn, r, 2);
 					return;
 				}
 			}
@@ -695,10 +695,10 @@ public class DragAndDrop : MonoBehaviour {
 						break;
 				if (i > 9 || j > 8 || i < 0 || j < 0 || OkPos(j, i, r, 2)==false)
 				{
-					if(pivotR<0)
+					if(pivotColumn<0)
 						transform.position = posBegin;
 					else
-						FillMap (pivotC, pivotR, r, 2);
+						FillMap (pivotRow, pivotColumn, r, 2);
 					return;
 				}
 			}
@@ -716,10 +716,10 @@ public class DragAndDrop : MonoBehaviour {
 						break;
 				if (i > 8 || j > 9 || i < 1 || j < 0 || OkPos(j, i, r, 3)==false)
 				{
-					if(pivotR<0)
+					if(pivotColumn<0)
 						transform.position = posBegin;
 					else
-						FillMap (pivotC, pivotR, r, 3);
+						FillMap (pivotRow, pivotColumn, r, 3);
 					return;
 				}
 			}
@@ -732,10 +732,10 @@ public class DragAndDrop : MonoBehaviour {
 						break;
 				if (i > 9 || j > 8 || i < 0 || j < 1 || OkPos(j, i, r, 3)==false)
 				{
-					if(pivotR<0)
+					if(pivotColumn<0)
 						transform.position = posBegin;
 					else
-						FillMap (pivotC, pivotR, r, 3);
+						FillMap (pivotRow, pivotColumn, r, 3);
 					return;
 				}
 			}
@@ -753,10 +753,10 @@ public class DragAndDrop : MonoBehaviour {
 						break;
 				if (i > 7 || j > 9 || i < 1 || j < 0 || OkPos(j, i, r, 4)==false)
 				{
-					if(pivotR<0)
+					if(pivotColumn<0)
 						transform.position = posBegin;
 					else
-						FillMap (pivotC, pivotR, r, 4);
+						FillMap (pivotRow, pivotColumn, r, 4);
 					return;
 				}
 			}
@@ -769,10 +769,10 @@ public class DragAndDrop : MonoBehaviour {
 						break;
 				if (i > 9 || j > 7 || i < 0 || j < 1 || OkPos(j, i, r, 4)==false)
 				{
-					if(pivotR<0)
+					if(pivotColumn<0)
 						transform.position = posBegin;
 					else
-						FillMap (pivotC, pivotR, r, 4);
+						FillMap (pivotRow, pivotColumn, r, 4);
 					return;
 				}
 			}
