@@ -192,7 +192,7 @@ public class DragAndDrop : MonoBehaviour {
 	{
 		//Mình lấy pivot là ngôi sao.
 		SetFormation.inMap [int.Parse (tag)] = true;
-		Vector3 xy = new Vector3 ();
+		Vector3 pos = new Vector3 ();
 		if (Formation.player2turn == false) {
 			Formation.pivot[int.Parse(tag)] = new Vector2(i, j);
 			if (t == 1) {
@@ -201,9 +201,9 @@ public class DragAndDrop : MonoBehaviour {
 						Formation.map [x, y]--;
 				Formation.map [i, j] = 1;
 				// A single ship sits in the middle of its cell and keeps whatever rotation it has.
-				xy.x = 0.5f*(this.xy [j].transform.position.x + this.xy [j + 1].transform.position.x);
-				xy.y = 0.5f*(this.xy [i].transform.position.y + this.xy [i + 1].transform.position.y);
-				transform.position = new Vector3 (xy.x, xy.y, transform.position.z);
+				pos.x = 0.5f*(xy [j].transform.position.x + xy [j + 1].transform.position.x);
+				pos.y = 0.5f*(xy [i].transform.position.y + xy [i + 1].transform.position.y);
+				transform.position = new Vector3 (pos.x, pos.y, transform.position.z);
 
 			} else if (t == 2) {
 				if (r == 0) {
@@ -214,8 +214,8 @@ public class DragAndDrop : MonoBehaviour {
 					Formation.map [i, j + 1] = 2;
 					// A length-2 horizontal ship covers columns j and j+1, so its centre is the
 					// grid line xy[j+1] between them.
-					xy.x = this.xy [j + 1].transform.position.x;
-					xy.y = 0.5f * (this.xy [i].transform.position.y + this.xy [i + 1].transform.position.y);
+					pos.x = xy [j + 1].transform.position.x;
+					pos.y = 0.5f * (xy [i].transform.position.y + xy [i + 1].transform.position.y);
 					// Rotating by minus the current angle sets an absolute 0, whatever the ship
 					// was turned to before.
 					transform.Rotate (0, 0, 0 - transform.rotation.eulerAngles.z);
@@ -226,12 +226,12 @@ public class DragAndDrop : MonoBehaviour {
 							Formation.map [x, y]--;
 					Formation.map [i, j] = 2;
 					Formation.map [i + 1, j] = 2;
-					xy.x = 0.5f * (this.xy [j].transform.position.x + this.xy [j + 1].transform.position.x);
-					xy.y = this.xy [i+1].transform.position.y;
+					pos.x = 0.5f * (xy [j].transform.position.x + xy [j + 1].transform.position.x);
+					pos.y = xy [i+1].transform.position.y;
 					// Sets the angle to exactly 90, whatever it was before.
 					transform.Rotate(0, 0, 90 - transform.rotation.eulerAngles.z);
 				}
-				transform.position = new Vector3 (xy.x, xy.y, transform.position.z);
+				transform.position = new Vector3 (pos.x, pos.y, transform.position.z);
 
 			} else if (t == 3) {
 				if (r == 0) {
@@ -243,8 +243,8 @@ public class DragAndDrop : MonoBehaviour {
 					Formation.map [i, j -1] = 3;
 					Formation.map [i, j] = 3;
 					Formation.map [i, j + 1] = 3;
-					xy.x = 0.5f*(this.xy [j].transform.position.x + this.xy [j + 1].transform.position.x);
-					xy.y = 0.5f * (this.xy [i].transform.position.y + this.xy [i + 1].transform.position.y);
+					pos.x = 0.5f*(xy [j].transform.position.x + xy [j + 1].transform.position.x);
+					pos.y = 0.5f * (xy [i].transform.position.y + xy [i + 1].transform.position.y);
 					transform.Rotate (0, 0, 0 - transform.rotation.eulerAngles.z);
 				} else {
 					for (int x = max (0, i - 2); x <= min (9, i + 2); x++)
@@ -253,11 +253,11 @@ public class DragAndDrop : MonoBehaviour {
 					Formation.map [i - 1, j] = 3;
 					Formation.map [i, j] = 3;
 					Formation.map [i + 1, j] = 3;
-					xy.x = 0.5f * (this.xy [j].transform.position.x + this.xy [j + 1].transform.position.x);
-					xy.y = 0.5f*(this.xy [i].transform.position.y + this.xy [i + 1].transform.position.y);
+					pos.x = 0.5f * (xy [j].transform.position.x + xy [j + 1].transform.position.x);
+					pos.y = 0.5f*(xy [i].transform.position.y + xy [i + 1].transform.position.y);
 					transform.Rotate (0, 0, 90 - transform.rotation.eulerAngles.z);
 				}
-				transform.position = new Vector3 (xy.x, xy.y, transform.position.z);
+				transform.position = new Vector3 (pos.x, pos.y, transform.position.z);
 			} else if (t == 4) {
 				if (r == 0) {
 					for (int x = max(0, i - 1); x <= min(9, i + 1); x++)
@@ -269,8 +269,8 @@ public class DragAndDrop : MonoBehaviour {
 					Formation.map [i, j] = 4;
 					Formation.map [i, j + 1] = 4;
 					Formation.map [i, j + 2] = 4;
-					xy.x = this.xy [j + 1].transform.position.x;
-					xy.y = 0.5f * (this.xy [i].transform.position.y + this.xy [i + 1].transform.position.y);
+					pos.x = xy [j + 1].transform.position.x;
+					pos.y = 0.5f * (xy [i].transform.position.y + xy [i + 1].transform.position.y);
 					transform.Rotate (0, 0, 0 - transform.rotation.eulerAngles.z);
 				} else {
 					for (int x = max(0, i - 2); x <= min(9, i + 3); x++)
@@ -280,11 +280,11 @@ public class DragAndDrop : MonoBehaviour {
 					Formation.map [i, j] = 4;
 					Formation.map [i + 1, j] = 4;
 					Formation.map [i + 2, j] = 4;
-					xy.x = 0.5f * (this.xy [j].transform.position.x + this.xy [j + 1].transform.position.x);
-					xy.y = this.xy [i+1].transform.position.y;
+					pos.x = 0.5f * (xy [j].transform.position.x + xy [j + 1].transform.position.x);
+					pos.y = xy [i+1].transform.position.y;
 					transform.Rotate (0, 0, 90 - transform.rotation.eulerAngles.z);
 				}
-				transform.position = new Vector3 (xy.x, xy.y, transform.position.z);
+				transform.position = new Vector3 (pos.x, pos.y, transform.position.z);
 			}
 		} else {
 			// This is the same layout as above, applied to player 2's map and pivots; the two
@@ -295,9 +295,9 @@ public class DragAndDrop : MonoBehaviour {
 					for (int y = max(0, j - 1); y <= min(9, j + 1); y++)
 						Formation.map2 [x, y]--;
 				Formation.map2 [i, j] = 1;
-				xy.x = 0.5f*(this.xy [j].transform.position.x + this.xy [j + 1].transform.position.x);
-				xy.y = 0.5f*(this.xy [i].transform.position.y + this.xy [i + 1].transform.position.y);
-				transform.position = new Vector3 (xy.x, xy.y, transform.position.z);
+				pos.x = 0.5f*(xy [j].transform.position.x + xy [j + 1].transform.position.x);
+				pos.y = 0.5f*(xy [i].transform.position.y + xy [i + 1].transform.position.y);
+				transform.position = new Vector3 (pos.x, pos.y, transform.position.z);
 
 			} else if (t == 2) {
 				if (r == 0) {
@@ -306,8 +306,8 @@ public class DragAndDrop : MonoBehaviour {
 							Formation.map2 [x, y]--;
 					Formation.map2 [i, j] = 2;
 					Formation.map2 [i, j + 1] = 2;
-					xy.x = this.xy [j + 1].transform.position.x;
-					xy.y = 0.5f * (this.xy [i].transform.position.y + this.xy [i + 1].transform.position.y);
+					pos.x = xy [j + 1].transform.position.x;
+					pos.y = 0.5f * (xy [i].transform.position.y + xy [i + 1].transform.position.y);
 					transform.Rotate (0, 0, 0 - transform.rotation.eulerAngles.z);
 				}
 				else {
@@ -316,11 +316,11 @@ public class DragAndDrop : MonoBehaviour {
 							Formation.map2 [x, y]--;
 					Formation.map2 [i, j] = 2;
 					Formation.map2 [i + 1, j] = 2;
-					xy.x = 0.5f * (this.xy [j].transform.position.x + this.xy [j + 1].transform.position.x);
-					xy.y = this.xy [i+1].transform.position.y;
+					pos.x = 0.5f * (xy [j].transform.position.x + xy [j + 1].transform.position.x);
+					pos.y = xy [i+1].transform.position.y;
 					transform.Rotate(0, 0, 90 - transform.rotation.eulerAngles.z);
 				}
-				transform.position = new Vector3 (xy.x, xy.y, transform.position.z);
+				transform.position = new Vector3 (pos.x, pos.y, transform.position.z);
 
 			} else if (t == 3) {
 				if (r == 0) {
@@ -330,8 +330,8 @@ public class DragAndDrop : MonoBehaviour {
 					Formation.map2 [i, j -1] = 3;
 					Formation.map2 [i, j] = 3;
 					Formation.map2 [i, j + 1] = 3;
-					xy.x = 0.5f*(this.xy [j].transform.position.x + this.xy [j + 1].transform.position.x);
-					xy.y = 0.5f * (this.xy [i].transform.position.y + this.xy [i + 1].transform.position.y);
+					pos.x = 0.5f*(xy [j].transform.position.x + xy [j + 1].transform.position.x);
+					pos.y = 0.5f * (xy [i].transform.position.y + xy [i + 1].transform.position.y);
 					transform.Rotate (0, 0, 0 - transform.rotation.eulerAngles.z);
 				} else {
 					for (int x = max (0, i - 2); x <= min (9, i + 2); x++)
@@ -340,11 +340,11 @@ public class DragAndDrop : MonoBehaviour {
 					Formation.map2 [i - 1, j] = 3;
 					Formation.map2 [i, j] = 3;
 					Formation.map2 [i + 1, j] = 3;
-					xy.x = 0.5f * (this.xy [j].transform.position.x + this.xy [j + 1].transform.position.x);
-					xy.y = 0.5f*(this.xy [i].transform.position.y + this.xy [i + 1].transform.position.y);
+					pos.x = 0.5f * (xy [j].transform.position.x + xy [j + 1].transform.position.x);
+					pos.y = 0.5f*(xy [i].transform.position.y + xy [i + 1].transform.position.y);
 					transform.Rotate (0, 0, 90 - transform.rotation.eulerAngles.z);
 				}
-				transform.position = new Vector3 (xy.x, xy.y, transform.position.z);
+				transform.position = new Vector3 (pos.x, pos.y, transform.position.z);
 			} else if (t == 4) {
 				if (r == 0) {
 					for (int x = max(0, i - 1); x <= min(9, i + 1); x++)
@@ -354,8 +354,8 @@ public class DragAndDrop : MonoBehaviour {
 					Formation.map2 [i, j] = 4;
 					Formation.map2 [i, j + 1] = 4;
 					Formation.map2 [i, j + 2] = 4;
-					xy.x = this.xy [j + 1].transform.position.x;
-					xy.y = 0.5f * (this.xy [i].transform.position.y + this.xy [i + 1].transform.position.y);
+					pos.x = xy [j + 1].transform.position.x;
+					pos.y = 0.5f * (xy [i].transform.position.y + xy [i + 1].transform.position.y);
 					transform.Rotate (0, 0, 0 - transform.rotation.eulerAngles.z);
 				} else {
 					for (int x = max(0, i - 2); x <= min(9, i + 3); x++)
@@ -365,11 +365,11 @@ public class DragAndDrop : MonoBehaviour {
 					Formation.map2 [i, j] = 4;
 					Formation.map2 [i + 1, j] = 4;
 					Formation.map2 [i + 2, j] = 4;
-					xy.x = 0.5f * (this.xy [j].transform.position.x + this.xy [j + 1].transform.position.x);
-					xy.y = this.xy [i+1].transform.position.y;
+					pos.x = 0.5f * (xy [j].transform.position.x + xy [j + 1].transform.position.x);
+					pos.y = xy [i+1].transform.position.y;
 					transform.Rotate (0, 0, 90 - transform.rotation.eulerAngles.z);
 				}
-				transform.position = new Vector3 (xy.x, xy.y, transform.position.z);
+				transform.position = new Vector3 (pos.x, pos.y, transform.position.z);
 			}
 		}
 		// Makes this the ship that a later rotate request applies to.
@@ -798,8 +798,8 @@ public class DragAndDrop : MonoBehaviour {
 		goodV.SetActive (false);
 		badH.SetActive (true);
 		badV.SetActive (true);
-		badH.transform.position = new Vector3(this.xy[5].transform.position.x, (xy[i].transform.position.y+xy[i+1].transform.position.y)/2);
-		badV.transform.position = new Vector3((xy[j].transform.position.x+xy[j+1].transform.position.x)/2, this.xy[5].transform.position.y);
+		badH.transform.position = new Vector3(xy[5].transform.position.x, (xy[i].transform.position.y+xy[i+1].transform.position.y)/2);
+		badV.transform.position = new Vector3((xy[j].transform.position.x+xy[j+1].transform.position.x)/2, xy[5].transform.position.y);
 	}
 
 	void SetGood(int i, int j)
@@ -808,8 +808,8 @@ public class DragAndDrop : MonoBehaviour {
 		goodV.SetActive (true);
 		badH.SetActive (false);
 		badV.SetActive (false);
-		goodH.transform.position = new Vector3(this.xy[5].transform.position.x, (xy[i].transform.position.y+xy[i+1].transform.position.y)/2);
-		goodV.transform.position = new Vector3((xy[j].transform.position.x+xy[j+1].transform.position.x)/2, this.xy[5].transform.position.y);
+		goodH.transform.position = new Vector3(xy[5].transform.position.x, (xy[i].transform.position.y+xy[i+1].transform.position.y)/2);
+		goodV.transform.position = new Vector3((xy[j].transform.position.x+xy[j+1].transform.position.x)/2, xy[5].transform.position.y);
 	}
 
 	/// <summary>
