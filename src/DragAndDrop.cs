@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class DragAndDrop : MonoBehaviour {
 	public GameObject badV, badH, goodV, goodH, d0;
-	GameObject[,] d;
+	GameObject[,] markers;
 	bool isDragging = false;
-	Vector3 v3;
+	Vector3 mousePos;
 	Vector2 posBegin;
 	public GameObject[] xy = new GameObject[11];
 
@@ -13,17 +13,17 @@ public class DragAndDrop : MonoBehaviour {
 		posBegin = transform.position;
 		if(tag == "0")
 		{
-			d = new GameObject[10, 10];
+			markers = new GameObject[10, 10];
 			for(int i = 0; i < 10; i++)
 			{
 				for(int j = 0; j < 10; j++)
 				{
 					// Markers start hidden; Update shows the blocked ones.
-					d [i, j] = (GameObject)Instantiate (d0);
+					markers [i, j] = (GameObject)Instantiate (d0);
 					// The same 11 line objects give the column edges (x) and the row edges (y), so
 					// cell (i, j) is centred between xy[j], xy[j+1] in x and xy[i], xy[i+1] in y.
-					d [i, j].transform.position = new Vector3 ((xy[j].transform.position.x+xy[j+1].transform.position.x)/2, (xy[i].transform.position.y+xy[i+1].transform.position.y)/2);
-					d [i, j].SetActive (false);
+					markers [i, j].transform.position = new Vector3 ((xy[j].transform.position.x+xy[j+1].transform.position.x)/2, (xy[i].transform.position.y+xy[i+1].transform.position.y)/2);
+					markers [i, j].SetActive (false);
 				}
 			}
 		}
@@ -98,18 +98,18 @@ public class DragAndDrop : MonoBehaviour {
 					for (int j = 0; j < 10; j++) 
 					{
 						if(Formation.map[i,j]<0)
-							d[i, j].SetActive (true);
+							markers[i, j].SetActive (true);
 						else
-							d[i, j].SetActive (false);
+							markers[i, j].SetActive (false);
 					}
 			else
 				for(int i=0; i<10; i++)
 					for (int j = 0; j < 10; j++) 
 					{
 						if(Formation.map2[i,j]<0)
-							d[i, j].SetActive (true);
+							markers[i, j].SetActive (true);
 						else
-							d[i, j].SetActive (false);
+							markers[i, j].SetActive (false);
 					}
 		}
 	}
@@ -619,8 +619,8 @@ public class DragAndDrop : MonoBehaviour {
 
 	void Drag()
 	{
-		v3 = Camera.main.ScreenToWorldPoint (Input.mousePosition);
-		transform.position = new Vector3 (v3.x, v3.y, transform.position.z);
+		mousePos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
+		transform.position = new Vector3 (mousePos.x, mousePos.y, transform.position.z);
 		AttemptRightPosition ();
 	}
 
