@@ -27,7 +27,7 @@ public static bool isRotating; // clicked rotated button
 /// Escape gate: -1 while the instruction is shown, then a frame countdown after it closes. At 0,
 /// Escape goes back.
 /// </summary>
-private int t;
+private int escapeGate;
 
 void Start () {
 	instruction.SetActive(false);
@@ -39,7 +39,7 @@ void Start () {
 	if (!PlayerPrefs.HasKey("Instruction")){
 		StartCoroutine("ShowInstruction");
 	}
-	t = 0;
+	escapeGate = 0;
 }
 
 void Update () {
@@ -49,12 +49,12 @@ void Update () {
 	}
 	// Input.GetKey reports a held key, so the 20-frame countdown set on closing the instruction
 	// keeps that same press from also leaving the screen.
-	if (t>0) 
-		t--;
+	if (escapeGate>0) 
+		escapeGate--;
 	if (Input.GetKey(KeyCode.Escape)){
-		if (t==0)
+		if (escapeGate==0)
 			DoBack();
-		if (t<0)
+		if (escapeGate<0)
 			DoHideInstruction();
 	}
 }
@@ -63,12 +63,12 @@ IEnumerator ShowInstruction() {
 	yield return new WaitForSeconds (0.5f);
 	instruction.SetActive(true);
 	PlayerPrefs.SetInt("Instruction", 1);
-	t = -1;
+	escapeGate = -1;
 }
 
 public void DoHideInstruction (){
 	instruction.SetActive (false);
-	t = 20;
+	escapeGate = 20;
 }
 
 public void DoBack(){
